@@ -52,9 +52,7 @@ namespace RisqueRailgunner12G
                 {
                     if (modifications != null)
                     {
-                        // Clearing works on LastModelObject, the last model accessories were
-                        // applied to, not on the model passed in here.
-                        ClearSkinModifications(LastModelObject, modifications);
+                        ClearSkinModifications(modelObject, modifications);
                     }
                     return;
                 }
@@ -107,8 +105,8 @@ namespace RisqueRailgunner12G
         }
 
         /// <summary>
-        /// Runs once per model object and records it in LastModelObject, which is what a later
-        /// switch away from these skins clears.
+        /// Runs once per model object and records it in LastModelObject. Each model gets its own
+        /// copy of every modification, so clearing one model leaves the others' accessories alone.
         /// </summary>
         private static void ApplySkinModifications(GameObject modelObject, AppliedModifications modifications)
         {
@@ -117,7 +115,7 @@ namespace RisqueRailgunner12G
 
             foreach (Modification modification in ModificationList)
             {
-                ApplyModification(modelObject, characterModel, modification, modifications);
+                ApplyModification(modelObject, characterModel, modification.Copy(), modifications);
             }
         }
         /// <summary>
@@ -382,9 +380,8 @@ namespace RisqueRailgunner12G
                     }
                 }
             }
-            // The fallback, used when no bone qualifies, is the index of the last bone, not the
-            // end of the list.
-            return BoneList.Count - 1;
+            // When no bone qualifies, targetBone's subtree ends the list, so the new bones go at the end.
+            return BoneList.Count;
         }
 
         /// <summary>
@@ -1034,6 +1031,10 @@ AddRailgunnerBodyRisqueRailgunnerAltSkinDefinitionSkin();
                 {
                     Debug.Log("Asset at " + PrefabPath + " was not loaded");
                 }
+            }
+            public Modification Copy()
+            {
+                return (Modification)MemberwiseClone();
             }
         }
         /// <summary>

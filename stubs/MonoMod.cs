@@ -55,12 +55,13 @@ namespace MonoMod.RuntimeDetour
 
         private static bool Prefix(MethodBase __originalMethod, object __instance, object[] __args)
         {
-            if (runOriginal || hooks[__originalMethod].Count == 0)
+            List<Delegate> chain = hooks[__originalMethod];
+            if (runOriginal || chain.Count == 0)
             {
                 runOriginal = false;
                 return true;
             }
-            Call(__originalMethod, hooks[__originalMethod].ToArray(), hooks[__originalMethod].Count - 1, __instance, __args);
+            Call(__originalMethod, chain.ToArray(), chain.Count - 1, __instance, __args);
             return false;
         }
 

@@ -126,9 +126,7 @@ namespace RisqueRailgunner12G
         /// </summary>
         private static void ApplyModification(GameObject modelObject, CharacterModel characterModel, Modification modification, AppliedModifications modifications)
         {
-            var AssetFilePath = modification.bodyname;
-            var ParentModelName = modification.parentname;
-            Transform parentTransform = modelObject.transform.FindChildInTree(ParentModelName);
+            Transform parentTransform = modelObject.transform.FindChildInTree(modification.parentname);
             GameObject inst;
             if (modification.affectsbasemodel == true)
             {
@@ -279,8 +277,7 @@ namespace RisqueRailgunner12G
             Destroy(modification.inst_armature);
             Destroy(modification.instance);
             // A false result means this modification was not in the list, and that is logged.
-            bool flag = modifications.OtherModifications.Remove(modification);
-            if (!flag)
+            if (!modifications.OtherModifications.Remove(modification))
             {
                 InstanceLogger.LogError("Skin Modification was not removed");
             }
@@ -427,8 +424,7 @@ namespace RisqueRailgunner12G
 
         private static Transform GetArmature(GameObject obj)
         {
-            Transform armature = GetArmatureHelper(obj);
-            return armature;
+            return GetArmatureHelper(obj);
         }
 
         private static Transform GetArmatureHelper(GameObject obj)

@@ -163,7 +163,7 @@ namespace RisqueRailgunner12G
                 modification.instance = inst;
                 //find the first child gameobject with armature in its name, if there is one
                 Transform actualRoot = GetArmature(inst);
-                actualRoot.transform.SetParent(parentTransform, false);
+                actualRoot.SetParent(parentTransform, false);
                 modification.inst_armature = actualRoot.gameObject;
             }
             modification.instance = inst;
@@ -345,7 +345,7 @@ namespace RisqueRailgunner12G
                 {
                     targetBoneIndex = i;
                 }
-                Transform parent = bone.transform.parent;
+                Transform parent = bone.parent;
                 if (parent == targetBone)
                 {
                     seenBones.Add(bone, true);

@@ -353,8 +353,8 @@ namespace RisqueRailgunner12G
                 }
                 // A bone whose parent has not been seen yet is not recorded. Its own children are
                 // then skipped as well.
-                bool addtlist = seenBones.ContainsKey(parent);
-                if(addtlist)
+                bool parentSeen = seenBones.ContainsKey(parent);
+                if(parentSeen)
                 {
                     if (seenBones[parent])
                     {
@@ -562,12 +562,12 @@ AddRailgunnerBodyRisqueRailgunnerAltSkinDefinitionSkin();
         }
         private static void AddRailgunnerBodyRisqueRailgunnerSkinDefinitionSkin()
         {
-            string RailgunnerBodyBody = "RailgunnerBody";
+            string RailgunnerBodyName = "RailgunnerBody";
             string RisqueRailgunnerSkinDefinition = "RisqueRailgunnerSkinDefinition";
 
             try
             {
-                GameObject railgunnerBody = BodyCatalog.FindBodyPrefab(RailgunnerBodyBody);
+                GameObject railgunnerBody = BodyCatalog.FindBodyPrefab(RailgunnerBodyName);
                 ModelLocator modelLocator = railgunnerBody.GetComponent<ModelLocator>();
                 GameObject railgunnerModel = modelLocator.modelTransform.gameObject;
                 ModelSkinController skinController = railgunnerModel.GetComponent<ModelSkinController>();
@@ -770,7 +770,7 @@ AddRailgunnerBodyRisqueRailgunnerAltSkinDefinitionSkin();
             }
             catch (Exception e)
             {
-                InstanceLogger.LogWarning($"Failed to add \"{RisqueRailgunnerSkinDefinition}\" skin to \"{RailgunnerBodyBody}\"");
+                InstanceLogger.LogWarning($"Failed to add \"{RisqueRailgunnerSkinDefinition}\" skin to \"{RailgunnerBodyName}\"");
                 InstanceLogger.LogWarning($"Field causing issue: {e.Message}");
                 InstanceLogger.LogError(e.InnerException);
             }
@@ -781,12 +781,12 @@ AddRailgunnerBodyRisqueRailgunnerAltSkinDefinitionSkin();
         }
         private static void AddRailgunnerBodyRisqueRailgunnerAltSkinDefinitionSkin()
         {
-            string RailgunnerBodyBody = "RailgunnerBody";
+            string RailgunnerBodyName = "RailgunnerBody";
             string RisqueRailgunnerAltSkinDefinition = "RisqueRailgunnerAltSkinDefinition";
 
             try
             {
-                GameObject railgunnerBody = BodyCatalog.FindBodyPrefab(RailgunnerBodyBody);
+                GameObject railgunnerBody = BodyCatalog.FindBodyPrefab(RailgunnerBodyName);
                 ModelLocator modelLocator = railgunnerBody.GetComponent<ModelLocator>();
                 GameObject railgunnerModel = modelLocator.modelTransform.gameObject;
                 ModelSkinController skinController = railgunnerModel.GetComponent<ModelSkinController>();
@@ -979,7 +979,7 @@ AddRailgunnerBodyRisqueRailgunnerAltSkinDefinitionSkin();
             }
             catch (Exception e)
             {
-                InstanceLogger.LogWarning($"Failed to add \"{RisqueRailgunnerAltSkinDefinition}\" skin to \"{RailgunnerBodyBody}\"");
+                InstanceLogger.LogWarning($"Failed to add \"{RisqueRailgunnerAltSkinDefinition}\" skin to \"{RailgunnerBodyName}\"");
                 InstanceLogger.LogWarning($"Field causing issue: {e.Message}");
                 InstanceLogger.LogError(e.InnerException);
             }
@@ -1116,17 +1116,17 @@ AddRailgunnerBodyRisqueRailgunnerAltSkinDefinitionSkin();
 
             public DynamicBoneColliderData(string parent_name,
                                             DynamicBoneCollider.Direction direction,
-                                            Vector3 Center,
+                                            Vector3 center,
                                             DynamicBoneCollider.Bound bound,
                                             float radius,
-                                            float heaight)
+                                            float height)
             {
                 m_parent_name = parent_name;
                 m_Direction = direction;
-                m_Center = Center;
+                m_Center = center;
                 m_Bound = bound;
                 m_Radius = radius;
-                m_Height = heaight;
+                m_Height = height;
             }
         }
     }

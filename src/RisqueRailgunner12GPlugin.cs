@@ -93,12 +93,12 @@ namespace RisqueRailgunner12G
                 Modification modification = modifications.BaseModelModifications.Pop();
                 clearModification(modification, modelObject, modifications);
             }
-            // Every modification is also in OtherModifications, and clearModification removes it
+            // Every modification is also in AllModifications, and clearModification removes it
             // from there. Base ones were already removed in the loop above, so this loop only
             // handles the rest. It ends once clearModification has emptied the list.
-            while (modifications.OtherModifications.Count != 0)
+            while (modifications.AllModifications.Count != 0)
             {
-                clearModification(modifications.OtherModifications[0], modelObject, modifications);
+                clearModification(modifications.AllModifications[0], modelObject, modifications);
             }
             // Unregistering the model lets the next SkinDef1 or SkinDef2 apply attach a fresh set.
             ModifiedObjects.Remove(modelObject);
@@ -245,7 +245,7 @@ namespace RisqueRailgunner12G
 
             // Base-model modifications land here as well as on the stack. ClearSkinModifications
             // relies on this list emptying as each one is cleared.
-            modifications.OtherModifications.Add(modification);
+            modifications.AllModifications.Add(modification);
         }
         
         /// <summary>
@@ -277,7 +277,7 @@ namespace RisqueRailgunner12G
             Destroy(modification.inst_armature);
             Destroy(modification.instance);
             // A false result means this modification was not in the list, and that is logged.
-            if (!modifications.OtherModifications.Remove(modification))
+            if (!modifications.AllModifications.Remove(modification))
             {
                 InstanceLogger.LogError("Skin Modification was not removed");
             }
@@ -1040,7 +1040,7 @@ AddRailgunnerBodyRisqueRailgunnerAltSkinDefinitionSkin();
         private class AppliedModifications
         {
             public Stack<Modification> BaseModelModifications = new Stack<Modification>();
-            public List<Modification> OtherModifications = new List<Modification>();
+            public List<Modification> AllModifications = new List<Modification>();
         }
         //To be added to the modification object
         private class DynamicBoneData
